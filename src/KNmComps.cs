@@ -107,9 +107,8 @@ namespace KNmCompsBD
             }
             catch (TimeoutException tex)
             {
-                InicializaServer();
-                returnValue = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return (returnValue == null) ? DBNull.Value : returnValue;
+                // The server may have applied the delta already, so it is not sent again.
+                throw new COMException(tex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -549,8 +548,8 @@ namespace KNmCompsBD
 
         /// <summary>
         /// This is the only IKNmComps method besides the login path that reconnects. It retries
-        /// once on a communication fault or timeout, with the same single-retry rule as the
-        /// IAppServer methods.
+        /// once on a communication fault, with the same single-retry rule as the IAppServer
+        /// methods. A timeout is not retried, as the server may have run the statement already.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -581,12 +580,7 @@ namespace KNmCompsBD
             }
             catch (TimeoutException te)
             {
-                InicializaServer();
-                object[] arrayTMP_pDataIN = (object[])pDataIN;
-                object[] arrayTmp_Objeto;
-                int returnValue = com.EjecutarSQL(arrayTMP_pDataIN, out arrayTmp_Objeto, out pStError);
-                pDataOUT = arrayTmp_Objeto;
-                return returnValue;
+                throw new COMException(te.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

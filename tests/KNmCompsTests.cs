@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using System.Text;
@@ -113,6 +114,12 @@ public class KNmCompsTests : IDisposable
         {
             RestartServer("secreto");
             Assert.NotNull(call());
+        }
+        // The server holds the delta past the send timeout: the timeout is reported, not sent again.
+        lock (typeof(KNmCompsService).GetField("packets", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))
+        {
+            var timeout = Assert.Throws<COMException>(() => provider.AS_ApplyUpdates("Sedes", Encoding.UTF8.GetBytes("Sur"), 0, out count, ref owner));
+            Assert.Contains("El tiempo de inactividad ha sido superado", timeout.Message);
         }
         RestartServer("otra");
         var ex = Assert.Throws<COMException>(() => comps.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error));

@@ -29,12 +29,15 @@ namespace KactusDiscovery
         /// Under Mono a session that the server has ended fails the next call with a
         /// TimeoutException long before the timeout runs out, and the calls after it with an
         /// IOException. Both are raised as the CommunicationException that .NET raises there, so
-        /// the callers reconnect as they do for any lost session.
+        /// the callers reconnect as they do for any lost session. A call that times out aborts the
+        /// channel, as .NET faults it, so that a late reply can't answer the next call, and the
+        /// calls after it raise a CommunicationException too.
         /// </summary>
         class TransportFaultProxy : RealProxy, IRemotingTypeInfo
         {
             readonly object channel;
             readonly TimeSpan timeout;
+            bool timedOut;
 
             public TransportFaultProxy(object channel, TimeSpan timeout) : base(typeof(T))
             {
@@ -62,7 +65,12 @@ namespace KactusDiscovery
                 catch (TargetInvocationException ex)
                 {
                     var fault = ex.InnerException;
-                    if (fault is IOException || (fault is TimeoutException && watch.Elapsed < timeout))
+                    if (fault is TimeoutException)
+                    {
+                        timedOut = true;
+                        ((ICommunicationObject)channel).Abort();
+                    }
+                    if (fault is IOException || (fault is TimeoutException && watch.Elapsed < timeout) || (fault is ObjectDisposedException && timedOut))
                         fault = new CommunicationException(fault.Message, fault);
                     return new ReturnMessage(fault, call);
                 }
