@@ -62,8 +62,8 @@ namespace KNmCompsBD
         }
 
         /// <summary>
-        /// This replaces the channel without closing the previous one. Service state tied to the
-        /// old session does not carry over to the new one.
+        /// This aborts the previous channel and replaces it. Service state tied to the old session
+        /// does not carry over to the new one.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
@@ -71,6 +71,7 @@ namespace KNmCompsBD
             g_valueA = valueA;
             g_valueB = valueB;
 
+            if (com != null) ((IClientChannel)com).Abort();
             com =
                 new KactusDiscovery.ServiceWrapper<KNmCompsBD.ServiceReference.IKNmCompsWCF>(valueA, valueB).Channel;
         }
