@@ -35,8 +35,8 @@ namespace KNmCompsBD
         private object g_data_out;
         private string g_Txterror;
 
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         public KNmComps()
         {
@@ -51,7 +51,7 @@ namespace KNmCompsBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // ProgramLogin returns 0 on a communication fault or timeout instead of throwing. So a
             // failed re-login does not stop the caller's retry, which then runs on the new
             // channel.
@@ -68,8 +68,8 @@ namespace KNmCompsBD
         public void Set_Appserver(string valueA, string valueB)
         {
 
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = valueA;
+            g_port = valueB;
 
             if (com != null) ((IClientChannel)com).Abort();
             com =

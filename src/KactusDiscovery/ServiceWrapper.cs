@@ -10,18 +10,18 @@ using System.ServiceModel;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Builds the proxy for the service contract T at the application server: valueA is its host
-    /// and valueB its port, and the endpoint is named after the contract.
+    /// Builds the proxy for the service contract T at the application server's host and port, and
+    /// the endpoint is named after the contract.
     /// </summary>
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
             var binding = new NetTcpBinding(SecurityMode.None);
             var factory = new ChannelFactory<T>(binding,
-                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name));
+                new EndpointAddress("net.tcp://" + host + ":" + port + "/" + typeof(T).Name));
             Channel = (T)new TransportFaultProxy(factory.CreateChannel(), binding.SendTimeout).GetTransparentProxy();
         }
 
