@@ -327,9 +327,8 @@ namespace KNmCompsBD
                 g_data_in = p_data_in;
                 // A value that is not an object[] throws InvalidCastException here. The general
                 // catch turns it into a COMException.
-                object[] arrayTmp_p_data_in = (object[])p_data_in;
                 object[] arrayTmp_p_data_out;
-                int valorReturn = com.ProgramLogin(arrayTmp_p_data_in, out arrayTmp_p_data_out, out p_txtError);
+                int valorReturn = com.ProgramLogin((object[])p_data_in, out arrayTmp_p_data_out, out p_txtError);
                 p_data_out = arrayTmp_p_data_out;
                 return valorReturn;
             }
@@ -462,12 +461,8 @@ namespace KNmCompsBD
         {
             try
             {
-                object[] arrayTemporalpDataArrPrograma =(object[])pArrPrograma;
-
-
-
                 object[] arrayTmp_Objeto;
-                com.BuscarPathProgramaArreglo(arrayTemporalpDataArrPrograma, pStParams, pStTipUsua, pStCodUsua, out arrayTmp_Objeto);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out arrayTmp_Objeto);
                 pDataOUT = arrayTmp_Objeto;
             }
             catch (FaultException ex)
@@ -492,11 +487,7 @@ namespace KNmCompsBD
         {
             try
             {
-                object[] arrayTMP_pDataArrPrograma = (object[])pDataIN;
-              
-              
-                int returnValue = com.GenerarRMT(arrayTMP_pDataArrPrograma);
-                return returnValue;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -524,10 +515,7 @@ namespace KNmCompsBD
         {
             try
             {
-                object[] arrayTMP_pDataArrPrograma = (object[])pDataIN;
-
-
-                com.AsignaEmpresa(arrayTMP_pDataArrPrograma);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -556,9 +544,8 @@ namespace KNmCompsBD
         {
             try
             {
-                object[] arrayTMP_pDataIN = (object[])pDataIN;
                 object[] arrayTmp_Objeto;
-                int returnValue = com.EjecutarSQL(arrayTMP_pDataIN, out arrayTmp_Objeto, out pStError);
+                int returnValue = com.EjecutarSQL((object[])pDataIN, out arrayTmp_Objeto, out pStError);
                 pDataOUT = arrayTmp_Objeto;
                 return returnValue;
             }
@@ -569,12 +556,10 @@ namespace KNmCompsBD
             catch (CommunicationException ce)
             {
                 InicializaServer();
-                // The input is cast again because the first cast's local variable is out of scope
-                // in this handler. An invalid input would already have failed in the try block and
-                // gone to the general catch.
-                object[] arrayTMP_pDataIN = (object[])pDataIN;
+                // An invalid input would already have failed in the try block and gone to the
+                // general catch.
                 object[] arrayTmp_Objeto;
-                int returnValue = com.EjecutarSQL(arrayTMP_pDataIN, out arrayTmp_Objeto, out pStError);
+                int returnValue = com.EjecutarSQL((object[])pDataIN, out arrayTmp_Objeto, out pStError);
                 pDataOUT = arrayTmp_Objeto;
                 return returnValue;
 
@@ -602,9 +587,8 @@ namespace KNmCompsBD
         {
             try
             {
-                object[] arrayTMP_pDataIN = (object[])pDataIn;
                 object[] arrayTmp_Objeto;
-                int returnValue = com.procesar(arrayTMP_pDataIN, out arrayTmp_Objeto, out pStError);
+                int returnValue = com.procesar((object[])pDataIn, out arrayTmp_Objeto, out pStError);
                 pDataOut = arrayTmp_Objeto;
                 return returnValue;
             }
@@ -636,9 +620,8 @@ namespace KNmCompsBD
         {
             try
             {
-                object[] arrayTMP_pDataIN = (object[])pDataIn;
                 object[] arrayTmp_Objeto;
-                int returnValue = com.testConex(arrayTMP_pDataIN, out arrayTmp_Objeto, out pStError);
+                int returnValue = com.testConex((object[])pDataIn, out arrayTmp_Objeto, out pStError);
                 pDataOut = arrayTmp_Objeto;
                 return returnValue;
             }
@@ -671,9 +654,8 @@ namespace KNmCompsBD
         {
             try
             {
-                object[] arrayTMP_pDataIN = (object[])pDataIn;
                 object[] arrayTmp_Objeto;
-                int returnValue = com.progreso(arrayTMP_pDataIN, out arrayTmp_Objeto, out pStError);
+                int returnValue = com.progreso((object[])pDataIn, out arrayTmp_Objeto, out pStError);
                 pDataOut = arrayTmp_Objeto;
                 return returnValue;
             }
