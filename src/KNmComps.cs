@@ -100,7 +100,7 @@ namespace KNmCompsBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 returnValue = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -151,14 +151,14 @@ namespace KNmCompsBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 returnValue = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrayTmp, ref OwnerData);
                 Params = "";
                 return returnValue;
             }
-            catch (TimeoutException tex)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 returnValue = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrayTmp, ref OwnerData);
@@ -194,7 +194,7 @@ namespace KNmCompsBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_DataRequest(ProviderName, arrayTmp);
@@ -220,7 +220,7 @@ namespace KNmCompsBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetProviderNames();
@@ -245,7 +245,7 @@ namespace KNmCompsBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetParams(ProviderName, ref OwnerData);
@@ -270,7 +270,7 @@ namespace KNmCompsBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
@@ -553,7 +553,7 @@ namespace KNmCompsBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ce)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 // An invalid input would already have failed in the try block and gone to the
