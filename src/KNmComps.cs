@@ -20,7 +20,7 @@ namespace KNmCompsBD
         /// This text is shown to COM callers after timeouts and most communication faults, in place
         /// of the WCF message.
         /// </summary>
-        string Message = ("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente");
+        string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         /// <summary>
         /// This stays null until Set_Appserver runs, and every service call before that throws
         /// NullReferenceException. The general catch turns it into a COMException.
